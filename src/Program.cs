@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Text;
 
 namespace blp_res_checker
@@ -42,8 +41,8 @@ namespace blp_res_checker
 
                     // Both sides are read little-endian as BitConverter follows the machine's byte
                     // order, which is little-endian on .NET Framework's usual x86/x64 hosts.
-                    uint width = BitConverter.ToUInt32(resBytes.Take(4).ToArray(), 0);
-                    uint height = BitConverter.ToUInt32(resBytes.Skip(4).Take(4).ToArray(), 0);
+                    uint width = BitConverter.ToUInt32(resBytes, 0);
+                    uint height = BitConverter.ToUInt32(resBytes, 4);
 
                     if (!IsPowerOfTwo(width) || !IsPowerOfTwo(height))
                     {
